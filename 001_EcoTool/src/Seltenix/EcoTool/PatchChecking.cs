@@ -1,0 +1,147 @@
+using System;
+using Seltenix.StarGate.SDK;
+using Seltenix.StarGate.StarGatePrivate;
+using Seltenix.EcoTool;
+
+namespace Seltenix.EcoTool
+{
+    class PatchChecking
+    {
+        public static System.Version CurrentVersion()
+        {
+            return System.Reflection.Assembly.GetExecutingAssembly().GetName().Version;
+        }
+
+        public static bool HasPatch()
+        {
+            string pkgPath;
+
+            if (IsRegistered(out pkgPath) == true && System.IO.File.Exists(pkgPath) == true)
+                return true;
+
+            return false;
+        }
+
+        public static bool HasInstallingPermission()
+        {
+            // Check the current user information
+            System.Security.Principal.WindowsIdentity identity = System.Security.Principal.WindowsIdentity.GetCurrent();
+            System.Security.Principal.WindowsPrincipal principal = 
+                new System.Security.Principal.WindowsPrincipal(identity);
+
+            return principal.IsInRole(System.Security.Principal.WindowsBuiltInRole.Administrator);
+        }
+
+        public static void InstallPatch()
+        {
+            string pkgPath;
+            if (IsRegistered(out pkgPath) == true)
+            {
+                bool hasException = false;
+                string exceptionMsg = String.Empty;
+
+                // run patch
+                try
+                {
+                    Network.RunPatch(pkgPath);
+                }
+                catch (Exception e)
+                {
+                    hasException = true;
+                    exceptionMsg = e.Message;
+                }
+                
+                // remove registry
+                Unregister();
+
+                if (hasException == true)
+                {
+                    System.Windows.Forms.MessageBox.Show(exceptionMsg);
+                    throw new Exception(exceptionMsg);
+                }
+
+                //  close self
+                EcoToolForm.SignalShutdown();
+            }
+        }
+
+        public static void Register(string patchPath)
+        {
+            // PatchInitiator is registered under CurrentUser to avoid permission issue on accessing HKLM when PowerMgr is running as user.
+
+            try
+            {
+                Microsoft.Win32.RegistryKey regKey = Microsoft.Win32.Registry.CurrentUser;
+                regKey = regKey.OpenSubKey("SOFTWARE", true);
+
+                regKey.CreateSubKey("Seltenix");
+                regKey = regKey.OpenSubKey("Seltenix", true);
+
+                regKey.CreateSubKey("PowerManager");
+                regKey = regKey.OpenSubKey("PowerManager", true);
+
+                regKey.SetValue("Wait for Patch", patchPath);
+            }
+            catch (Exception)
+            {
+            }
+        }
+
+        public static void Unregister()
+        {
+            string patchPath;
+
+            if (IsRegistered(out patchPath) == true)
+            {
+                Microsoft.Win32.RegistryKey regKey = Microsoft.Win32.Registry.CurrentUser;
+                regKey = regKey.OpenSubKey("SOFTWARE", true);
+
+                regKey = regKey.OpenSubKey("Seltenix", true);
+
+                regKey = regKey.OpenSubKey("PowerManager", true);
+
+                regKey.DeleteValue("Wait for Patch");
+            }
+        }
+
+        // Registry case is handled in this method.
+        // Params:
+        //      patchPath:  path of the patch file
+        // Return value:
+        //      true if 'Wait for Patch' is registered, false if not
+        private static bool IsRegistered(out string patchPath)
+        {
+            patchPath = String.Empty;
+
+            try
+            {
+                Microsoft.Win32.RegistryKey regKey = Microsoft.Win32.Registry.CurrentUser;
+                regKey = regKey.OpenSubKey("SOFTWARE", false);
+
+                regKey = regKey.OpenSubKey("Seltenix", false);
+
+                regKey = regKey.OpenSubKey("PowerManager", false);
+
+                string[] values = regKey.GetValueNames();
+                foreach (string var in values)
+                {
+                    if (var == "Wait for Patch")
+                    {
+                        patchPath = (string)regKey.GetValue(var);
+                        return true;
+                    }
+                }
+            }
+
+            catch (NullReferenceException)
+            {
+                return false;
+            }
+            catch (Exception)
+            {
+                return false;
+            }
+            return false;
+        }
+    }
+}
