@@ -9,6 +9,7 @@ namespace Seltenix.StarGate.SDK
 	public static class AssertHelper {
 		//Helper method to check that object isn't defaults ans string.Empty.
 		private static void NotDefaultHelper<T>(T toCheck) {
+			System.Diagnostics.Debug.Assert(!Equals(toCheck, default(T)) && !Equals(toCheck, string.Empty), "value is default or empty");
 		}
 		/// <summary>
 		/// Asserts that strings are not defaults ans string.Empty.
@@ -16,6 +17,7 @@ namespace Seltenix.StarGate.SDK
 		/// <param name="toCheck">Strings to check against null and string.Empty</param>
 		public static void NotNullOrEmpty(params string[] toCheck) {
 			foreach (string s in toCheck) {
+				System.Diagnostics.Debug.Assert(!string.IsNullOrEmpty(s), "string is null or empty");
 			}
 		}
 		/// <summary>
@@ -41,6 +43,7 @@ namespace Seltenix.StarGate.SDK
 		/// <param name="condition">The parameter to check.</param>
 		/// <param name="message">Message describing the failed condition.</param>
 		public static void Check(bool condition, string message) {
+			System.Diagnostics.Debug.Assert(condition, message);
 		}
 	}
 }

@@ -55,7 +55,7 @@ namespace Seltenix.StarGate.StarGatePrivate
                     xtw.WriteEndElement();
                     xtw.Flush();
                 }
-                else if (writeAction == WriteAction.Append)
+                else if (writeAction == WriteAction.Append || writeAction == WriteAction.Enqueue)
                 {
                     doc = new XmlDocument();
                     doc.XmlResolver = null;
@@ -124,6 +124,13 @@ namespace Seltenix.StarGate.StarGatePrivate
                         xtw.Flush();
                     }
 
+                }
+                else if (writeAction == WriteAction.EnqueueDropLast)
+                {
+                    doc = new XmlDocument();
+                    doc.Load(targetDir + bufferName + ".xml");
+                    doc.DocumentElement.RemoveChild(doc.DocumentElement.FirstChild);
+                    doc.Save(targetDir + bufferName + ".xml");
                 }
             }
             catch (Exception ex)

@@ -8,6 +8,8 @@ using Seltenix.EcoTool;
 namespace Seltenix.EcoTool {
 	#region OnSavingsSetting event
 
+	public delegate void OnSavingsSetting(SavingsSettingChanged e);
+
 	public class SavingsSettingChanged {
 
         private object savingsSetting;
@@ -132,6 +134,7 @@ namespace Seltenix.EcoTool {
             //load device inventory
             deviceInventoryManager.Initialize();
             deviceInventory = deviceInventoryManager.GetDeviceInventory();
+            deviceInventory.PSU80Plus = userSettings.PSU80Plus;
 
             //Setup the baseline usage
             baselineUsage = new PowerUsage(PowerSettingsManager.DefaultBaseline, usageProfile, deviceInventory);
@@ -231,7 +234,7 @@ namespace Seltenix.EcoTool {
             // Try to load the user info from the registry
             try
             {
-                Network.GetRegisteredUser(ref userName, ref passwordHash, ref communityName, ref clientguid);
+                Network.GetRegisteredUser(out userName, out passwordHash, out communityName, out clientguid);
             }
             catch (RegisterUserException)
             {

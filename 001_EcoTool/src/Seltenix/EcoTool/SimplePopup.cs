@@ -5,7 +5,6 @@ using System.Windows.Forms;
 using NUnit.Framework;
 
 using Seltenix.StarGate.SDK;
-using Seltenix.StarGate.SDK.Entities;
 
 namespace Seltenix.EcoTool
 {

@@ -1,11 +1,9 @@
 using System;
 using System.Diagnostics;
 using System.Windows.Forms;
-using System.Management.Instrumentation;
 using System.Management;
 using Microsoft.Win32;
 using Seltenix.StarGate.SDK;
-using Seltenix.StarGate.SDK.Entities;
 using Seltenix.EcoTool;
 
 using NUnit.Framework;
