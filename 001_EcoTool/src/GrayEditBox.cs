@@ -83,12 +83,9 @@ public class GrayEditBox : TextBox
             TBPaint();
         }
 
-        else
-        {
-            // this is the default message handling procedure 
-            // inherited from base windows control (as all other WndProc methods are)
-            base.WndProc(ref m);
-        }
+        // this is the default message handling procedure 
+        // inherited from base windows control (as all other WndProc methods are)
+        base.WndProc(ref m);
 
     }
     #endregion Seltenix-Events-Methods

@@ -115,6 +115,9 @@ namespace Seltenix.EcoTool
             displayLabel.Location = new Point(10, 80);
             diskLabel.Location = new Point(10, 100);
             cpuLabel.Size = displayLabel.Size = diskLabel.Size = new Size(390, 20);
+            cpuLabel.Paint += new PaintEventHandler(label_Paint);
+            displayLabel.Paint += new PaintEventHandler(label_Paint);
+            diskLabel.Paint += new PaintEventHandler(label_Paint);
 
             estimatedUsageButton.Location = new Point(10, 130);
             estimatedUsageButton.Size = new Size(340, 17);
@@ -140,6 +143,7 @@ namespace Seltenix.EcoTool
             TransparentLabel numberPCsLabel = new TransparentLabel("Number of PCs", 150, Color.DimGray, SeltenixFonts.Standard);
             numberPCsLabel.Location = new Point(80, 18);
             numberPCsLabel.Size = new Size(150, 20);
+            numberPCsLabel.Paint += new PaintEventHandler(label_Paint);
             numberPCsBox.Location = new Point(10, 20);
             numberPCsBox.Size = new Size(60, 18);
             numberPCsBox.Font = SeltenixFonts.EditBox;
@@ -148,6 +152,8 @@ namespace Seltenix.EcoTool
             companySavingsLabel.Location = new Point(10, 60);
             companyCarbonLabel.Location = new Point(10, 85);
             companySavingsLabel.Size = companyCarbonLabel.Size = new Size(390, 20);
+            companySavingsLabel.Paint += new PaintEventHandler(label_Paint);
+            companyCarbonLabel.Paint += new PaintEventHandler(label_Paint);
 
             howCanIDoMoreLink.Text = MainResources.HowCanIDoMore;
             howCanIDoMoreLink.Location = new Point(10, 130);
@@ -255,6 +261,8 @@ namespace Seltenix.EcoTool
             TransparentLabel label = new TransparentLabel("", 330, Color.White, SeltenixFonts.Standard);
             label.Location = new Point(5, -2);
             label.Size = new Size(330, 20);
+            label.BackColor = Color.FromArgb(60, 140, 70);
+            label.Paint += new PaintEventHandler(label_Paint);
             strip.Controls.Add(label);
             savingsPage.Controls.Add(strip);
             if (infoTitle != null)
@@ -275,6 +283,12 @@ namespace Seltenix.EcoTool
                 ShowPopup(infoPopup);
             };
             savingsPage.Controls.Add(infoButton);
+        }
+
+        // Mono ignores WS_EX_TRANSPARENT: clear a label to its back colour before it draws its text
+        private static void label_Paint(object sender, PaintEventArgs e)
+        {
+            e.Graphics.Clear(((Control)sender).BackColor);
         }
 
         private void ShowPopup(Control popup)
