@@ -170,6 +170,7 @@ namespace Seltenix.EcoTool.Tests
             Assert.AreEqual("Username must be at least 4 characters.", Register("bob", "secret12", "secret12"));
             Assert.AreEqual("Password must be at least 6 characters.", Register("alice", "short", "short"));
             StringAssert.DoesNotContain("alice", Surveyor.Stored("users.txt"));
+            StringAssert.DoesNotContain("bob", Surveyor.Stored("users.txt"));
 
             Assert.AreEqual("Success", Register("alice", "secret12", "secret12"));
             StringAssert.Contains("alice\t", Surveyor.Stored("users.txt"));

@@ -104,6 +104,21 @@ namespace Seltenix.EcoTool.Tests
         }
 
         [Test]
+        public void TheUploadTimerTellsItsOwnerAtTheEndOfEachPeriod()
+        {
+            int ended = 0;
+            UpdateTimer timer = new UpdateTimer(DateTime.Now.AddSeconds(-1), 0, 0, 0, 2);
+            timer.PeriodEnded += delegate { Interlocked.Increment(ref ended); };
+            Thread.Sleep(600);
+            Assert.AreEqual(0, ended, "not before the first period ends");
+            Thread.Sleep(900);
+            Assert.AreEqual(1, ended);
+            Thread.Sleep(2000);
+            Assert.AreEqual(2, ended);
+            GC.KeepAlive(timer);
+        }
+
+        [Test]
         public void SystemWattageFollowsTheTable()
         {
             SystemWattage wattage = new SystemWattage();

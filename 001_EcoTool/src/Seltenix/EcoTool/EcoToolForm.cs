@@ -301,12 +301,17 @@ namespace Seltenix.EcoTool
         // a notice with an OK button that hides it
         private void ShowNotice(string text)
         {
-            SimplePopup notice = new SimplePopup(MainResources.ImportantInformationTitle, text, "OK");
-            notice.Location = new Point(20, 120);
-            notice.Size = new Size(400, 170);
+            SimplePopup notice = AddPopup(new SimplePopup(MainResources.ImportantInformationTitle, text, "OK"));
             notice.OnButton1Click = delegate { notice.Hide(); };
-            this.Controls.Add(notice);
-            notice.BringToFront();
+        }
+
+        private SimplePopup AddPopup(SimplePopup popup)
+        {
+            popup.Location = new Point(20, 120);
+            popup.Size = new Size(400, 170);
+            this.Controls.Add(popup);
+            popup.BringToFront();
+            return popup;
         }
 
         #endregion layout
@@ -356,11 +361,9 @@ namespace Seltenix.EcoTool
 
         private void OfferUpgrade()
         {
-            SimplePopup upgradePopup = new SimplePopup(MainResources.DownloadPopupUpgradeAvailable,
+            SimplePopup upgradePopup = AddPopup(new SimplePopup(MainResources.DownloadPopupUpgradeAvailable,
                 MainResources.DownloadPopupUpgradeNowQuestion, MainResources.DownloadPopupUpgradeButton,
-                MainResources.DownloadPopupLaterButton);
-            upgradePopup.Location = new Point(20, 120);
-            upgradePopup.Size = new Size(400, 170);
+                MainResources.DownloadPopupLaterButton));
             upgradePopup.OnButton1Click = delegate
             {
                 upgradePopup.Hide();
@@ -377,8 +380,6 @@ namespace Seltenix.EcoTool
                 }
             };
             upgradePopup.OnButton2Click = delegate { upgradePopup.Hide(); };
-            this.Controls.Add(upgradePopup);
-            upgradePopup.BringToFront();
         }
 
         #endregion start
