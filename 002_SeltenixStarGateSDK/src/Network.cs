@@ -51,7 +51,7 @@ namespace Seltenix.StarGate.SDK
                                                         int suggestedPower, string driverVersion,
                                                         string location) {
             //validation assertions
-            AssertHelper.NotDefault<string>(deviceClass, type, manufacturer, instance, deviceClass,
+            AssertHelper.NotDefault<string>(deviceClass, type, manufacturer, instance, driverVersion,
                                             location);
             AssertHelper.Check(suggestedPower >= 0);
 
@@ -115,7 +115,7 @@ namespace Seltenix.StarGate.SDK
             try {
                 xmlWriter.WriteStartElement("payload");
                 xmlWriter.WriteAttributeString("stateName", stateName);
-                xmlWriter.WriteAttributeString("startDate", (startDate.ToUniversalTime()) + " " + startDate.ToShortTimeString());
+                xmlWriter.WriteAttributeString("startDate", startDate.ToUniversalTime().ToShortDateString() + " " + startDate.ToUniversalTime().ToShortTimeString());
                 xmlWriter.WriteEndElement();
 
                 // Transfer the xml to a byte array.
@@ -392,6 +392,8 @@ namespace Seltenix.StarGate.SDK
 
 							// Open the buffer files
 							try {
+								// Upload.Enqueue and PeekBuffer take the same lock, so nothing enqueued meanwhile is lost when a file is saved.
+								lock (typeof(Upload))
 								foreach (BufferName bufferName in bufferNames) {
 									if (bufferName != BufferName.None &&
 										File.Exists(enqueuedInformationPath + bufferName.ToString() + ".xml")) {
@@ -710,7 +712,7 @@ namespace Seltenix.StarGate.SDK
             Thread executionThread = Asynchronous.Exec (
                 delegate
 					{
-						while (retryCount > 0) {
+						while (true) {
 							try {
 								callFunction();
 							} catch (StarGateWebServicesException ex) {

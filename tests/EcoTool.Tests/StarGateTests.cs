@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Text;
+using System.Threading;
 using NUnit.Framework;
 using Seltenix.StarGate;
 using Seltenix.StarGate.SDK;
@@ -47,6 +48,7 @@ namespace Seltenix.EcoTool.Tests
             Assert.AreEqual(Surveyor.Url, url);
             Assert.AreEqual(1f, bufferSize);
             Assert.AreEqual("1.0.0.0", version.ProductVersion);
+            Assert.AreEqual("SeltenixPowerManager../", Product(null).ToString(), "a product without a version");
 
             Assert.Throws<InvalidStarGateUrlExpressionException>(() => Network.SetConfiguration("surveyor at home", 1f, Product("1.0.0.0")));
         }
@@ -69,18 +71,38 @@ namespace Seltenix.EcoTool.Tests
         public void EnqueuedPayloadsReachTheServerAndLeaveTheBuffers()
         {
             Network.EnqueueDeviceInventory("Processor", "", "Test CPU", "1", 0, "", "");
-            Network.EnqueuePowerStateTransition("MonitorOff", DateTime.Now);
+            DateTime monitorOff = new DateTime(2026, 1, 2, 3, 4, 0, DateTimeKind.Local);
+            Network.EnqueuePowerStateTransition("MonitorOff", monitorOff);
             Network.EnqueueUserPolicyChoice("slider", "7");
             Network.EnqueueApplicationInfo("OperatingSystem", "Test OS", "");
 
             Assert.AreEqual(WebServiceErrorLevel.Success, Finish(Network.UploadOutbox(DebugInfos.ALL)).ErrorLevel);
             string outbox = Surveyor.Stored("outbox-<guid>.txt");
             StringAssert.Contains("DeviceInventory\t<payload deviceClass=\"Processor\" type=\"\" manufacturer=\"Test CPU\"", outbox);
-            StringAssert.Contains("PowerState\t<payload stateName=\"MonitorOff\"", outbox);
+            DateTime utc = monitorOff.ToUniversalTime();
+            StringAssert.Contains("PowerState\t<payload stateName=\"MonitorOff\" startDate=\"" + utc.ToShortDateString() + " " + utc.ToShortTimeString() + "\"", outbox);
             StringAssert.Contains("PolicyChoice\t<payload policyName=\"slider\" policyValue=\"7\"", outbox);
             StringAssert.Contains("ApplicationInfo\t<payload name=\"OperatingSystem\" version=\"Test OS\"", outbox);
             foreach (string buffer in new[] { "DeviceInventory", "PowerState", "PolicyChoice", "ApplicationInfo" })
                 Assert.IsEmpty(Upload.PeekBuffer(buffer), buffer);
+        }
+
+        [Test]
+        public void PayloadsEnqueuedDuringAnUploadAreKept()
+        {
+            Thread enqueuer = new Thread(delegate()
+            {
+                for (int i = 0; i < 100; i++)
+                    Network.EnqueuePowerStateTransition("during" + i, DateTime.Now);
+            });
+            enqueuer.Start();
+            while (enqueuer.IsAlive)
+                Finish(Network.UploadOutbox(DebugInfos.ALL));
+            Finish(Network.UploadOutbox(DebugInfos.ALL));
+
+            string outbox = Surveyor.Stored("outbox-<guid>.txt");
+            for (int i = 0; i < 100; i++)
+                StringAssert.Contains("stateName=\"during" + i + "\"", outbox);
         }
 
         [Test]
@@ -110,6 +132,8 @@ namespace Seltenix.EcoTool.Tests
                 Assert.AreEqual(WebServiceErrorLevel.ClientException, download.ErrorLevel);
                 Assert.AreEqual(File.ReadAllBytes(patch), File.ReadAllBytes(folder + "SeltenixPowerManager-9.0.0.0.msi"));
                 Assert.That(() => PatchUtils.ValidatePatch(folder + "SeltenixPowerManager-9.0.0.0.msi"), Throws.Exception);
+                Assert.AreEqual(WebServiceErrorLevel.ClientException, Finish(Network.DownloadPatch("SeltenixPowerManager", "1.0.0.0", folder, DebugInfos.ALL)).ErrorLevel,
+                    "the file left from the first download is checked again");
 
                 Network.SetConfiguration(Surveyor.Url, 1f, Product("9.0.0.0"));
                 Assert.AreEqual(WebServiceErrorLevel.Success, Finish(Network.QueryServer(DebugInfos.ALL)).ErrorLevel);

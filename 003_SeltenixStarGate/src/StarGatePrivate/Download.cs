@@ -80,12 +80,12 @@ namespace Seltenix.StarGate.StarGatePrivate
                     SchemaVerify.VerifyXml(StarGateXmlSchema.patch, stringXMLOutput, true);
 
                     localPath = GetXMLOutputFile(stringXMLOutput);   // Get data file path location in xml file.
-                    downloadPath = downloadPath + GetXMLOutputFileName(stringXMLOutput); // Assign download path to result.
+                    downloadPath = downloadPath + Path.GetFileName(GetXMLOutputFileName(stringXMLOutput)); // Assign download path to result, kept inside the download folder.
                     result.ParsedData.Add("downloadedFilePath", downloadPath);
 
                     dataPatchIsExist = File.Exists(downloadPath);    // Result of check data patch file in local.
 
-                    if (dataPatchIsExist == true)
+                    if (dataPatchIsExist == true && PatchUtils.ValidatePatch(downloadPath))
                     {
                         return result;
                     }

@@ -79,7 +79,7 @@ namespace Seltenix.StarGate.StarGatePrivate
         public override string ToString()
         {
             return productName + "." +
-                    productVersion.ToString() + "." +
+                    productVersion + "." +
                     filePath;
         }
     }

@@ -55,6 +55,7 @@ namespace Seltenix.StarGate.StarGatePrivate
                     if( key != null )    // Key already exists
                     {
                         object o = key.GetValue( "GUID" ) ;
+                        key.Close() ;
 
                         if( o != null && o.ToString() != string.Empty )
                         {
@@ -404,9 +405,9 @@ namespace Seltenix.StarGate.StarGatePrivate
  ", ex);
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-                Exception gex = new Exception("Register user packet creation raised an error");
+                Exception gex = new Exception("Register user packet creation raised an error", ex);
                 throw gex;
             }
             finally

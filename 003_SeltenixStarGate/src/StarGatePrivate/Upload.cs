@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using System.IO;
+using System.Runtime.CompilerServices;
 using System.Xml;
 
 namespace Seltenix.StarGate.StarGatePrivate
@@ -20,6 +21,7 @@ namespace Seltenix.StarGate.StarGatePrivate
 
         #region Methods
 
+        [MethodImpl(MethodImplOptions.Synchronized)]   // one reader or writer of the buffer files at a time, see Network.UploadOutbox
         public static void Enqueue(String bufferName, WriteAction writeAction, Byte[] payload)
         {
             if (writeAction == WriteAction.None)
@@ -165,6 +167,7 @@ namespace Seltenix.StarGate.StarGatePrivate
         /// reads the bytes.
         /// </summary>
         /// <param name="bufferName">To determine which XML buffer is readed</param>
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public static List<Byte[]> PeekBuffer(String bufferName)
         {
             List<Byte[]> payloads = new List<Byte[]>();

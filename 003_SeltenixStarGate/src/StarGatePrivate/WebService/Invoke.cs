@@ -74,6 +74,8 @@ namespace Seltenix.StarGate.StarGatePrivate.WebService
             }
             catch (WebException ex)
             {
+                if (ex.Response != null)
+                    ex.Response.Close();
                 throw new StarGateWebServicesException("Call to " + url + " failed: " + ex.Message, ex);
             }
 
