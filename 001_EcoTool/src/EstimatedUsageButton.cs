@@ -68,8 +68,13 @@ public class EstimatedUsageButton : GreenButton
 
         //draw button text
 
-        g.DrawString("Estimated Annual Savings", textFont, estimateBrush, 5, 0);
-        g.DrawString(savingsText, textFont, savingsBrush, 160, 0);
+        g.DrawString("Estimated Annual Savings", textFont, estimateBrush, new RectangleF(5, 0, Width - 5, Height), sf);
+        g.DrawString(savingsText, textFont, savingsBrush, new RectangleF(160, 0, Width - 160, Height), sf);
+
+        textFont.Dispose();
+        sf.Dispose();
+        estimateBrush.Dispose();
+        savingsBrush.Dispose();
     }
 
     #endregion graphics

@@ -69,7 +69,7 @@ public class GrayEditBox : TextBox
         y.PixelOffsetMode = System.Drawing.Drawing2D.PixelOffsetMode.HighQuality;
         y.TextRenderingHint = System.Drawing.Text.TextRenderingHint.AntiAlias;
 
-        Rectangle graphicsRect = new Rectangle(this.Left - 1, this.Top - 1, this.Width + 1, this.Height + 1);
+        Rectangle graphicsRect = new Rectangle(-1, -1, this.Width + 1, this.Height + 1);
         y.DrawImage(textBoxFixed, graphicsRect);
         y.Dispose();
     }

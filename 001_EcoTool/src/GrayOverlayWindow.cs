@@ -187,11 +187,12 @@ public class GrayOverlayWindow : UserControl
               return m.HWnd != editboxEnergyCost.Handle;
           }
 
-          // Let movement keys through
-          if ((keycode == (int)Keys.Left) ||
+          // Let movement keys through (not a typed character with the same code: 0x102 is WM_CHAR)
+          if (m.Msg != 0x102 &&
+              ((keycode == (int)Keys.Left) ||
               (keycode == (int)Keys.Right) ||
               (keycode == (int)Keys.Home) ||
-              (keycode == (int)Keys.End))
+              (keycode == (int)Keys.End)))
           {
               return false;
           }

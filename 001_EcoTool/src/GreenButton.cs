@@ -163,6 +163,8 @@ public class GreenButton : Button {
 
             g.TextRenderingHint = System.Drawing.Text.TextRenderingHint.AntiAlias;
             g.DrawString(Text, font, sbrush, this.DisplayRectangle, strFmt);            
+            strFmt.Dispose();
+            sbrush.Dispose();
         }
 
         if (this.Focused) {
@@ -177,6 +179,7 @@ public class GreenButton : Button {
                 new System.Drawing.Size((int)(this.DisplayRectangle.Width - insetX*2),(int)(this.DisplayRectangle.Height - insetY*2)));
             
             e.Graphics.DrawRectangle(focusPen,focusRect);
+            focusPen.Dispose();
         }
 
     } //end OnPaint

@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.IO;
 using System.Text;
 using System.Threading;
 using Microsoft.Win32;
@@ -101,6 +102,20 @@ namespace Seltenix.EcoTool.Tests
                 ref timeouts[0], ref timeouts[1], ref timeouts[2], ref timeouts[3], ref timeouts[4], ref timeouts[5], ref timeouts[6], ref timeouts[7]);
             Assert.AreEqual(new[] { level.IdleTimeoutAc, level.VideoTimeoutAc, level.DiskTimeoutAc }, new[] { timeouts[0], timeouts[1], timeouts[2] });
             Assert.AreEqual(level.IdleTimeoutAc / 60, EcoTool.Instance.IdleMinutesAC);
+            Assert.AreEqual(MainResources.PowerSchemeName, PowerSettingsManager.GetActiveSchemeName());
+
+            Assert.DoesNotThrow(() => EcoTool.Instance.SaveSetting = settings.SavingSetting, "saved while no window listens");
+        }
+
+        [Test]
+        public void PowerSettingsAreEqualByNameAndTimeouts()
+        {
+            Assert.IsTrue(new PowerSetting() == new PowerSetting(), "two settings without a name");
+            PowerSetting named = new PowerSetting();
+            named.Name = MainResources.PowerSchemeName;
+            Assert.IsFalse(named.Equals(new PowerSetting()));
+            Assert.IsFalse(named.Equals((object)new PowerSetting()));
+            Assert.IsFalse(named.Equals(MainResources.PowerSchemeName), "not a PowerSetting");
         }
 
         [Test]
@@ -133,6 +148,25 @@ namespace Seltenix.EcoTool.Tests
             Assert.AreEqual(72, wattage.GetSystemWattUsage(inventory), "board-only row");
             inventory.BaseBoardID = "Unknown board";
             Assert.AreEqual(87, wattage.GetSystemWattUsage(inventory), "no row");
+
+            DeviceInventory.MonitorInventory monitor = new DeviceInventory.MonitorInventory();
+            monitor.MonitorName = "Dell 1907FP";
+            inventory.Monitors = new MonitorsCollection();
+            inventory.Monitors.Add(monitor);
+            inventory.Monitors.Add(monitor);
+            Assert.AreEqual(68, wattage.GetMonitorWattUsage(inventory), "two monitors of the table");
+            string table = Path.Combine(Surveyor.OutFolder, "MonitorWattage.xml");
+            File.Move(table, table + ".away");
+            try
+            {
+                SystemWattage noTable = new SystemWattage();
+                noTable.Initialize();
+                Assert.AreEqual(66, noTable.GetMonitorWattUsage(inventory), "the stock wattage for each monitor");
+            }
+            finally
+            {
+                File.Move(table + ".away", table);
+            }
         }
 
         [Test]

@@ -92,6 +92,10 @@ namespace Seltenix.EcoTool {
             g.DrawString(MainResources.ProductName,myFont1, grayBrush, 80f, 85f);
             g.DrawString(InfoText, myFont3, greenBrush, 25f, 130f);
 
+            myFont1.Dispose();
+            myFont2.Dispose();
+            myFont3.Dispose();
+
         }
 
         protected override void OnPaintBackground(PaintEventArgs e) {

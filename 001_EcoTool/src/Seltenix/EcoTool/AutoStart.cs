@@ -25,6 +25,7 @@ namespace Seltenix.EcoTool {
                 if (key == null)
                     return true;
                 object valueObject = key.GetValue(NAME);
+                key.Close();
                 return (valueObject == null);
             }
             set {

@@ -219,6 +219,7 @@ namespace Seltenix.EcoTool {
 		public bool LoginStargate() {
 			
 			if ( Username != null && passwordHash != null ) {
+				loggedIn = true;
 				return true;
 			}
             
@@ -412,7 +413,8 @@ namespace Seltenix.EcoTool {
             // Handle telling surveyor what the slider values, idle minutes, video minutes and disk minutes are
 			ProcessSliderSettingChanged();
 
-            savingsSettingHandler(new SavingsSettingChanged(currentSchemeId));
+            if (savingsSettingHandler != null)
+                savingsSettingHandler(new SavingsSettingChanged(currentSchemeId));
          
         }
 
@@ -459,9 +461,9 @@ namespace Seltenix.EcoTool {
 					Network.EnqueueUserPolicyChoice("UsageProfile.DaysPerWeek", usageProfile.DaysPerWeekUsed.ToString());
 					Network.EnqueueUserPolicyChoice("UsageProfile.HoursPerDay", usageProfile.HoursPerDayUsed.ToString());
 					Network.EnqueueUserPolicyChoice("UsageProfile.CostPower", this.PowerCost.ToString());
-					Network.EnqueueUserPolicyChoice("PowerScheme.SystemSleepsSeconds", this.IdleMinutesAC.ToString());
-					Network.EnqueueUserPolicyChoice("PowerScheme.MonitorSleepsSeconds", this.VideoMinutesAC.ToString());
-					Network.EnqueueUserPolicyChoice("PowerScheme.HardDriveSpindownSeconds", this.DiskMinutesAC.ToString());
+					Network.EnqueueUserPolicyChoice("PowerScheme.SystemSleepsSeconds", currentScheme.IdleTimeoutAc.ToString());
+					Network.EnqueueUserPolicyChoice("PowerScheme.MonitorSleepsSeconds", currentScheme.VideoTimeoutAc.ToString());
+					Network.EnqueueUserPolicyChoice("PowerScheme.HardDriveSpindownSeconds", currentScheme.DiskTimeoutAc.ToString());
                 }
             }
             catch (Exception)

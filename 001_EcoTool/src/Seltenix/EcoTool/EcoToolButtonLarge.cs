@@ -41,7 +41,10 @@ namespace Seltenix.EcoTool {
             Color color = Color.White;
             SolidBrush sbrush = new SolidBrush(color);
 
-            g.DrawString(displayText, f, sbrush, 5, 0);
+            g.DrawString(displayText, f, sbrush, this.DisplayRectangle, strFmt);
+
+            strFmt.Dispose();
+            sbrush.Dispose();
         }
 
     }

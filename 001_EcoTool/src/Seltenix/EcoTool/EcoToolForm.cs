@@ -644,6 +644,14 @@ namespace Seltenix.EcoTool
             {
                 // it has ended
             }
+            catch (InvalidOperationException)
+            {
+                // it ended meanwhile
+            }
+            catch (System.ComponentModel.Win32Exception)
+            {
+                // another user's or a protected process, not this program's window
+            }
             return null;
         }
 

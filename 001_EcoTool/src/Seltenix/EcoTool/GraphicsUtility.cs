@@ -12,10 +12,11 @@ namespace Seltenix.EcoTool
         public static bool LargerFonts(IntPtr handle)
         {
             //Is the DPI setting > normal 96 DPI?
-            Graphics graphics = Graphics.FromHwnd(handle);
-
-            if (graphics.DpiX > 96) 
-                return true;
+            using (Graphics graphics = Graphics.FromHwnd(handle))
+            {
+                if (graphics.DpiX > 96) 
+                    return true;
+            }
                 
             return false;
         }

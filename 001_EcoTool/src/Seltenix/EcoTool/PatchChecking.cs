@@ -71,16 +71,10 @@ namespace Seltenix.EcoTool
 
             try
             {
-                Microsoft.Win32.RegistryKey regKey = Microsoft.Win32.Registry.CurrentUser;
-                regKey = regKey.OpenSubKey("SOFTWARE", true);
-
-                regKey.CreateSubKey("Seltenix");
-                regKey = regKey.OpenSubKey("Seltenix", true);
-
-                regKey.CreateSubKey("PowerManager");
-                regKey = regKey.OpenSubKey("PowerManager", true);
+                Microsoft.Win32.RegistryKey regKey = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(@"SOFTWARE\Seltenix\PowerManager");
 
                 regKey.SetValue("Wait for Patch", patchPath);
+                regKey.Close();
             }
             catch (Exception)
             {
@@ -93,14 +87,10 @@ namespace Seltenix.EcoTool
 
             if (IsRegistered(out patchPath) == true)
             {
-                Microsoft.Win32.RegistryKey regKey = Microsoft.Win32.Registry.CurrentUser;
-                regKey = regKey.OpenSubKey("SOFTWARE", true);
-
-                regKey = regKey.OpenSubKey("Seltenix", true);
-
-                regKey = regKey.OpenSubKey("PowerManager", true);
+                Microsoft.Win32.RegistryKey regKey = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(@"SOFTWARE\Seltenix\PowerManager", true);
 
                 regKey.DeleteValue("Wait for Patch");
+                regKey.Close();
             }
         }
 
@@ -115,12 +105,7 @@ namespace Seltenix.EcoTool
 
             try
             {
-                Microsoft.Win32.RegistryKey regKey = Microsoft.Win32.Registry.CurrentUser;
-                regKey = regKey.OpenSubKey("SOFTWARE", false);
-
-                regKey = regKey.OpenSubKey("Seltenix", false);
-
-                regKey = regKey.OpenSubKey("PowerManager", false);
+                Microsoft.Win32.RegistryKey regKey = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(@"SOFTWARE\Seltenix\PowerManager", false);
 
                 string[] values = regKey.GetValueNames();
                 foreach (string var in values)
@@ -128,9 +113,11 @@ namespace Seltenix.EcoTool
                     if (var == "Wait for Patch")
                     {
                         patchPath = (string)regKey.GetValue(var);
+                        regKey.Close();
                         return true;
                     }
                 }
+                regKey.Close();
             }
 
             catch (NullReferenceException)

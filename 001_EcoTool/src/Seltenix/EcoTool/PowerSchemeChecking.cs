@@ -61,6 +61,8 @@ namespace Seltenix.EcoTool
             try
             {
                 RegistryKey regKey = Registry.LocalMachine.OpenSubKey(PWRSCHME, true);
+                if (regKey == null)
+                    return false;   // no power configuration key to write to
                 regKey.SetValue("test", "test");
                 regKey.DeleteValue("test");
                 regKey.CreateSubKey("test");

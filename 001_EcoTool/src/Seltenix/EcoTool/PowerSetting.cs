@@ -68,9 +68,7 @@ namespace Seltenix.EcoTool
             if (object.ReferenceEquals(setting, null))
                 return false;
 
-            name.Equals(setting.name);
-
-            bool retval = true;
+            bool retval = string.Equals(name, setting.name);
             bool retval_sub = true;
             retval_sub = idleTimeoutAc.Equals(setting.idleTimeoutAc);
             if (retval_sub == false)
@@ -130,9 +128,7 @@ namespace Seltenix.EcoTool
             if (obj is PowerSetting)
             {
                 PowerSetting setting = (PowerSetting)obj;
-                name.Equals(setting.name);
-
-                bool retval = true;
+                bool retval = string.Equals(name, setting.name);
                 bool retval_sub = true;
                 retval_sub = idleTimeoutAc.Equals(setting.idleTimeoutAc);
                 if (retval_sub == false)
@@ -184,8 +180,14 @@ namespace Seltenix.EcoTool
             }
             else
             {
-                throw new ArgumentException("object is not a PowerSetting");
+                return false;
             }
+        }
+
+        public override int GetHashCode()
+        {
+            return (name == null ? 0 : name.GetHashCode()) ^ (int)(idleTimeoutAc ^ videoTimeoutAc ^ diskTimeoutAc ^ hibernateTimeoutAc ^
+                idleTimeoutDc ^ videoTimeoutDc ^ diskTimeoutDc ^ hibernateTimeoutDc);
         }
 
         public static bool operator ==(PowerSetting a, PowerSetting b)

@@ -164,11 +164,12 @@ namespace Seltenix.EcoTool
             selectedScheme.videoTimeoutAc = scheme.VideoTimeoutAc;
             selectedScheme.videoTimeoutDc = scheme.VideoTimeoutDc;
 
+            bool created;
             try
             {
                 if (osVersionVista)
                 {
-                    OSPowerUtilsVista.CreateNewScheme(
+                    created = OSPowerUtilsVista.CreateNewScheme(
                         MainResources.PowerSchemeName,
                         id.ToString(),
                         true,
@@ -185,7 +186,7 @@ namespace Seltenix.EcoTool
                 }
                 else
                 {
-                    OSPowerUtilsXP.CreateNewScheme(
+                    created = OSPowerUtilsXP.CreateNewScheme(
                         MainResources.PowerSchemeName,
                         id.ToString(),
                         true,
@@ -205,7 +206,7 @@ namespace Seltenix.EcoTool
             {
                 throw e;
             }
-            return true;
+            return created;
         }
 
         public static PowerSetting DefaultBaseline
@@ -468,7 +469,7 @@ namespace Seltenix.EcoTool
                    );
             }
 
-            return currentID.ToString();
+            return name.ToString();
         }
     }
 }

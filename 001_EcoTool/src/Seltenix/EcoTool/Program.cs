@@ -78,7 +78,8 @@ namespace Seltenix.EcoTool {
 						EcoToolForm.SignalShowUI();
 					}
 				}
-			} catch (Exception) {
+			} catch (Exception ex) {
+				MessageBox.Show(ex.Message, "Power Manager");
 			}
 		}
 
@@ -138,8 +139,8 @@ namespace Seltenix.EcoTool {
 						myGUID = Guid.NewGuid();
 						key.SetValue("GUID", myGUID.ToString());
 						key.Flush();
-						key.Close();
 					}
+					key.Close();
 
 					isPowerManagerOperation = true;
 				}
@@ -170,8 +171,8 @@ namespace Seltenix.EcoTool {
 				return false;
 			}
 
-			WindowsIdentity surveyorBasicIdentity;
-			WindowsIdentity currentIdentity;
+			WindowsIdentity surveyorBasicIdentity = null;
+			WindowsIdentity currentIdentity = null;
 
 			try{
 				surveyorBasicIdentity = new WindowsIdentity(tokenHandle);
@@ -187,6 +188,9 @@ namespace Seltenix.EcoTool {
 			}catch (Exception) {
 				CloseHandle(tokenHandle);
 				return false;
+			} finally {
+				if (surveyorBasicIdentity != null) surveyorBasicIdentity.Dispose();
+				if (currentIdentity != null) currentIdentity.Dispose();
 			}
 		}
 
@@ -213,8 +217,13 @@ namespace Seltenix.EcoTool {
 			}
 			try {
 
-				rk.SetAccessControl(secureKey);
+				// add the rule to the key's own access list, keeping the entries it has
+				RegistrySecurity keySecurity = rk.GetAccessControl();
+				foreach (RegistryAccessRule rule in secureKey.GetAccessRules(true, false, typeof(SecurityIdentifier)))
+					keySecurity.AddAccessRule(rule);
+				rk.SetAccessControl(keySecurity);
 			} catch (Exception) {
+				if (rk != null) rk.Close();
 				return false;
 			}
 			rk.Close();

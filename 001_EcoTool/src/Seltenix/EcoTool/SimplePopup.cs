@@ -87,6 +87,7 @@ namespace Seltenix.EcoTool
             {
                 this.Controls.AddRange(new Control[3] { headerLabel, bodyLabel, button1 });
             }
+            gfx.Dispose();
         }
         public EventHandler OnButton1Click
         {

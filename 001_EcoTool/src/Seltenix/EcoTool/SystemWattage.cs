@@ -154,6 +154,7 @@ namespace Seltenix.EcoTool {
 								string watts = row[column].ToString();
 								monitorWattage += Convert.ToDouble(watts);
 								matchFound = true;
+								break;
 							}
 						}
 
@@ -164,6 +165,9 @@ namespace Seltenix.EcoTool {
 						monitorWattage += GetMonitorWattUsageSimple(deviceInventory.Monitors);
 					}
 				}
+			} else {
+				// no table: the stock wattage for each monitor
+				monitorWattage = GetMonitorWattUsageSimple(deviceInventory.Monitors) * deviceInventory.Monitors.Count;
 			}
 
 			return monitorWattage;

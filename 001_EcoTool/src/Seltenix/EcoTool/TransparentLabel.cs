@@ -56,6 +56,9 @@ namespace Seltenix.EcoTool {
             SolidBrush textBrush = new SolidBrush(this.color);
             gr.TextRenderingHint = System.Drawing.Text.TextRenderingHint.AntiAlias;
             gr.DrawString(this.label, font, textBrush, this.DisplayRectangle.Left, this.DisplayRectangle.Top + 10, format);
+            blackBrush.Dispose();
+            format.Dispose();
+            textBrush.Dispose();
         }
 
         #region Properties
