@@ -410,7 +410,7 @@ namespace Seltenix.EcoTool {
         protected void SavingsSettingChanged()
         {
 
-            // Handle telling surveyor what the slider values, idle minutes, video minutes and disk minutes are
+            // Handle telling surveyor what the slider values, idle, video and disk timeouts (in seconds) are
 			ProcessSliderSettingChanged();
 
             if (savingsSettingHandler != null)
