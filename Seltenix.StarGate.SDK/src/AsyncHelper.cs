@@ -61,13 +61,12 @@ namespace Seltenix.StarGate.SDK
 		/// </summary>
 		/// <param name="execArgs">The delegate and WebServiceReturnValue.</param>
 		private static void _ExecHelper(object execArgs) {
-			ExecArgs temp = (ExecArgs)execArgs;
-			CallFunction toExecute = temp.toExecute;
-			bool isSingleton = temp.isSingleton;
+			ExecArgs args = (ExecArgs)execArgs;
+			CallFunction toExecute = args.toExecute;
+			bool isSingleton = args.isSingleton;
 			object objectToLock = null;
 			object objectToAddInDictLock = null;
 			bool wasLockTaken=false;
-			WebServiceReturnValue toReturn = temp.toReturn.OutputData;
 			if (isSingleton) {
 				objectToLock = toExecute.Method;
 				lock (_locks) {
@@ -88,11 +87,11 @@ namespace Seltenix.StarGate.SDK
 				toExecute();
 			}
 			catch (Exception ex) {
-				if (temp.toReturn.OutputData == null) {
-					temp.toReturn.OutputData = new WebServiceReturnValue();
+				if (args.toReturn.OutputData == null) {
+					args.toReturn.OutputData = new WebServiceReturnValue();
 				}
-				temp.toReturn.OutputData.ErrorLevel = WebServiceErrorLevel.ClientException;
-				temp.toReturn.OutputData.thrownException = ex;
+				args.toReturn.OutputData.ErrorLevel = WebServiceErrorLevel.ClientException;
+				args.toReturn.OutputData.thrownException = ex;
 			}
 			finally {
 				if (isSingleton) {

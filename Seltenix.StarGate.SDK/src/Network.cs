@@ -87,8 +87,7 @@ namespace Seltenix.StarGate.SDK
                 throw;
             }
             catch (Exception ex) {
-                EnqueueException ex2 = new EnqueueException("Error in enqeue device inventory", ex);
-                throw ex2;
+                throw new EnqueueException("Error in enqeue device inventory", ex);
             }
             finally {
                 // Close the xml and memory stream.
@@ -134,8 +133,7 @@ namespace Seltenix.StarGate.SDK
                 throw;
             }
             catch (Exception) {
-                EnqueueException ex2 = new EnqueueException("Error in enqeue power state transition");
-                throw ex2;
+                throw new EnqueueException("Error in enqeue power state transition");
             }
             finally {
                 // Close the xml and memory stream.
@@ -180,8 +178,7 @@ namespace Seltenix.StarGate.SDK
                 throw;
             }
             catch (Exception) {
-                EnqueueException ex2 = new EnqueueException("Error in enqeue user policy choice");
-                throw ex2;
+                throw new EnqueueException("Error in enqeue user policy choice");
             }
             finally {
                 // Close the xml and memory stream.
@@ -231,8 +228,7 @@ namespace Seltenix.StarGate.SDK
                 throw;
             }
             catch (Exception ex) {
-                EnqueueException ex2 = new EnqueueException("Error in enqeue user policy choice", ex);
-                throw ex2;
+                throw new EnqueueException("Error in enqeue user policy choice", ex);
             }
             finally {
                 // Close the xml and memory stream.
@@ -377,9 +373,8 @@ namespace Seltenix.StarGate.SDK
 					if (isHavePayload == true) {
 						toReturn.OutputData = Upload.UploadBuffer(GZipHelper.XmlToGZip(bufferData, StarGateXmlSchema.Outbox), debugInfo);
 					} else {
-						WebServiceReturnValue temp = new WebServiceReturnValue();
-						temp.ErrorLevel = WebServiceErrorLevel.Success;
-						toReturn.OutputData = temp;
+						toReturn.OutputData = new WebServiceReturnValue();
+						toReturn.OutputData.ErrorLevel = WebServiceErrorLevel.Success;
 					}
 
 					if (toReturn.OutputData.ErrorLevel == WebServiceErrorLevel.Success ||
@@ -420,8 +415,7 @@ namespace Seltenix.StarGate.SDK
 									}
 								}
 							} catch (Exception) {
-								Exception ex2 = new Exception("Error while removing uploaded payload from data files or running xml process");
-								throw ex2;
+								throw new Exception("Error while removing uploaded payload from data files or running xml process");
 							} finally {
 								if (stream != null) {
 									stream.Close();
@@ -627,7 +621,7 @@ namespace Seltenix.StarGate.SDK
 				if (toReturn.OutputData.ErrorLevel == WebServiceErrorLevel.Success) {
 					//Set the credentials for future use.
 					try {
-						InitFile file = new InitFile();
+						IniFile file = new IniFile();
 						file.ReadValue("userInfo", "userName");
 						file.WriteValue("userInfo", "userName", userName);
 						file.WriteValue("userInfo", "password", hashedPassword);

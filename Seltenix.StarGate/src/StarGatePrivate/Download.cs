@@ -46,7 +46,7 @@ namespace Seltenix.StarGate.StarGatePrivate
             string gZipOutput = null;
             try
             {
-                gZipOutput = Seltenix.StarGate.StarGatePrivate.GZipHelper.XmlToGZip(stringXmlPacketPatchInfo, StarGateXmlSchema.patch);
+                gZipOutput = GZipHelper.XmlToGZip(stringXmlPacketPatchInfo, StarGateXmlSchema.patch);
             }
             catch (Exception ex)
             {
@@ -148,13 +148,8 @@ namespace Seltenix.StarGate.StarGatePrivate
         /// <returns>string , that contain strucure of xml packet patch info</returns>
         private static string GetStringXmlPatchInfo(string productName, string productVersion)
         {
-            string xmlPatchInfo = null;
-            
             System.IO.MemoryStream ms = new System.IO.MemoryStream();
             System.Xml.XmlTextWriter xtw = new System.Xml.XmlTextWriter(ms, System.Text.Encoding.UTF8);
-            System.IO.StreamReader reader = null;
-
-            xmlPatchInfo = string.Empty;
 
             xtw.WriteStartElement("patchRoot");
             xtw.WriteStartElement("patch");
@@ -165,8 +160,8 @@ namespace Seltenix.StarGate.StarGatePrivate
             xtw.Flush();
 
             ms.Position = 0;
-            reader = new System.IO.StreamReader(ms);
-            xmlPatchInfo = reader.ReadToEnd();
+            System.IO.StreamReader reader = new System.IO.StreamReader(ms);
+            string xmlPatchInfo = reader.ReadToEnd();
 
             xtw.Close();
             ms.Close();

@@ -22,22 +22,17 @@ namespace Seltenix.StarGate.StarGatePrivate
             SchemaVerify.VerifyXml(packetType, xmlSource, true);
 
             string packetName = packetType.ToString();
-            string returnString = string.Empty;
 
-            byte[] dataBuffer = new byte[] { };
-            dataBuffer = System.Text.Encoding.ASCII.GetBytes(xmlSource);
-            
-            string cdataBase64 = string.Empty;
-            
+            byte[] dataBuffer = System.Text.Encoding.ASCII.GetBytes(xmlSource);
+
             System.IO.MemoryStream msCompresion = new MemoryStream();
-            System.IO.StreamReader reader = null;
             GZipStream gzipStream = new GZipStream(msCompresion, CompressionMode.Compress, true);
 
             gzipStream.Write(dataBuffer, 0, dataBuffer.Length);
             gzipStream.Close();
             msCompresion.Position = 0;
             
-            cdataBase64 = System.Convert.ToBase64String(msCompresion.ToArray());
+            string cdataBase64 = System.Convert.ToBase64String(msCompresion.ToArray());
             
             msCompresion.Close();
 
@@ -52,13 +47,10 @@ namespace Seltenix.StarGate.StarGatePrivate
             xtw.Flush();
 
             msCompresion.Position = 0;
-            reader = new System.IO.StreamReader(msCompresion);
-            returnString = reader.ReadToEnd();
+            System.IO.StreamReader reader = new System.IO.StreamReader(msCompresion);
+            string returnString = reader.ReadToEnd();
 
-            if (reader != null)
-            {
-                reader.Close();
-            }
+            reader.Close();
 
             msCompresion.Close();
             xtw.Close();
@@ -107,19 +99,13 @@ namespace Seltenix.StarGate.StarGatePrivate
         /// <returns>array of bytes data</returns>
         public static Byte[] ConvertReturnToBytes(string dataOnBase64)
         {
-            Byte[] compressByte = null;
-            compressByte = System.Convert.FromBase64String(dataOnBase64);
+            Byte[] compressByte = System.Convert.FromBase64String(dataOnBase64);
             System.IO.MemoryStream msGZipInput = new System.IO.MemoryStream(compressByte);
             msGZipInput.Position = 0;
             GZipStream gzipStream = new GZipStream(msGZipInput, CompressionMode.Decompress);
             Byte[] decompressBytes = ReadAllBytesFromStream(gzipStream);
             gzipStream.Close();
-            Byte[] decompressData = new Byte[decompressBytes.Length];
-            for (int i = 0; i < decompressData.Length; i++)
-            {
-                decompressData[i] = decompressBytes[i];
-            }
-            return decompressData;
+            return decompressBytes;
         }
         /// <summary>
         /// creates xml packet data from data of xml, and compress to GZIP.
@@ -130,12 +116,7 @@ namespace Seltenix.StarGate.StarGatePrivate
         /// <returns>string of GZip string that base on 64</returns>
         public static string XmlToGZipTester(string xmlSource)
         {
-            
-            byte[] dataBuffer = new byte[] { };
-
-            string returnString = string.Empty;
-
-            dataBuffer = System.Text.Encoding.ASCII.GetBytes(xmlSource);
+            byte[] dataBuffer = System.Text.Encoding.ASCII.GetBytes(xmlSource);
 
             System.IO.MemoryStream msCompresion = new MemoryStream();
             GZipStream gzipStream = new GZipStream(msCompresion, CompressionMode.Compress, true);
@@ -144,7 +125,7 @@ namespace Seltenix.StarGate.StarGatePrivate
             gzipStream.Close();
             msCompresion.Position = 0;
 
-            returnString = System.Convert.ToBase64String(msCompresion.ToArray());
+            string returnString = System.Convert.ToBase64String(msCompresion.ToArray());
 
             msCompresion.Close();
 

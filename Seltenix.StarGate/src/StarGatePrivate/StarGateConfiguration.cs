@@ -217,7 +217,7 @@ namespace Seltenix.StarGate.StarGatePrivate
             {
                 try
                 {
-                    InitFile ini = new InitFile();
+                    IniFile ini = new IniFile();
                     StarGateConfiguration.userName = ini.ReadValue("UserInfo", "userName");
                     password = ini.ReadValue("UserInfo", "password");
                     StarGateConfiguration.community = ini.ReadValue("UserInfo", "communityName");
@@ -407,8 +407,7 @@ namespace Seltenix.StarGate.StarGatePrivate
             }
             catch (Exception ex)
             {
-                Exception gex = new Exception("Register user packet creation raised an error", ex);
-                throw gex;
+                throw new Exception("Register user packet creation raised an error", ex);
             }
             finally
             {

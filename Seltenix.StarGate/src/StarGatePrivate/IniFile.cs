@@ -6,7 +6,7 @@ using System.Reflection;                 //for Assembly object
 
 namespace Seltenix.StarGate.StarGatePrivate
 {
-    public class InitFile
+    public class IniFile
     {
         private string _path;
 
@@ -28,7 +28,7 @@ namespace Seltenix.StarGate.StarGatePrivate
             }
         }
 
-        public InitFile()
+        public IniFile()
         {
         }
 
