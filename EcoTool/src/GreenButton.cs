@@ -158,8 +158,7 @@ public class GreenButton : Button {
             strFmt.Alignment = StringAlignment.Center;
             strFmt.LineAlignment = StringAlignment.Center;
 
-            Color color = Color.White;
-            SolidBrush sbrush = new SolidBrush(color);
+            SolidBrush sbrush = new SolidBrush(Color.White);
 
             g.TextRenderingHint = System.Drawing.Text.TextRenderingHint.AntiAlias;
             g.DrawString(Text, font, sbrush, this.DisplayRectangle, strFmt);            
@@ -173,10 +172,10 @@ public class GreenButton : Button {
             focusPen.DashStyle = System.Drawing.Drawing2D.DashStyle.Dot;
 
             // Inside the button
-            float insetX = 3;
-            float insetY = 3;
-            Rectangle focusRect = new Rectangle(new System.Drawing.Point((int)(DisplayRectangle.X + insetX),(int)(this.DisplayRectangle.Y + insetY)),
-                new System.Drawing.Size((int)(this.DisplayRectangle.Width - insetX*2),(int)(this.DisplayRectangle.Height - insetY*2)));
+            int insetX = 3;
+            int insetY = 3;
+            Rectangle focusRect = new Rectangle(new System.Drawing.Point(DisplayRectangle.X + insetX, this.DisplayRectangle.Y + insetY),
+                new System.Drawing.Size(this.DisplayRectangle.Width - insetX*2, this.DisplayRectangle.Height - insetY*2));
             
             e.Graphics.DrawRectangle(focusPen,focusRect);
             focusPen.Dispose();

@@ -45,13 +45,10 @@ namespace Seltenix.EcoTool {
 
             fontSmall = SeltenixFonts.Small;
             format = new System.Drawing.StringFormat();
-            System.Drawing.Color newColor = System.Drawing.Color.FromArgb(99, 101, 104);
-            grayBrush = new System.Drawing.SolidBrush(newColor);
-            System.Drawing.Color newGreenColor = System.Drawing.Color.FromArgb(14, 68, 47);
-            greenBrush = new System.Drawing.SolidBrush(newGreenColor);
+            grayBrush = new System.Drawing.SolidBrush(System.Drawing.Color.FromArgb(99, 101, 104));
+            greenBrush = new System.Drawing.SolidBrush(System.Drawing.Color.FromArgb(14, 68, 47));
 
-            System.Drawing.Color newGrayColor = System.Drawing.Color.FromArgb(210, 173, 177, 167);
-            grayBgBrush = new System.Drawing.SolidBrush(newGrayColor);
+            grayBgBrush = new System.Drawing.SolidBrush(System.Drawing.Color.FromArgb(210, 173, 177, 167));
 
             closeButton.Click += new System.EventHandler(this.buttonClose_Click);
             closeButton.MouseEnter += new System.EventHandler(this.closeButton_MouseEnter);
@@ -80,21 +77,21 @@ namespace Seltenix.EcoTool {
             format.Alignment = StringAlignment.Near;
             format.LineAlignment = StringAlignment.Center;
 
-            Font myFont1 = new Font("Arial", 12, FontStyle.Bold, System.Drawing.GraphicsUnit.World);
+            Font titleFont = new Font("Arial", 12, FontStyle.Bold, System.Drawing.GraphicsUnit.World);
 
-            Font myFont2 = new Font("Arial", 9, FontStyle.Bold, System.Drawing.GraphicsUnit.World);
+            Font mediumFont = new Font("Arial", 9, FontStyle.Bold, System.Drawing.GraphicsUnit.World);
 
-            Font myFont3 = new Font("Arial", 7, FontStyle.Bold, System.Drawing.GraphicsUnit.World);
+            Font infoFont = new Font("Arial", 7, FontStyle.Bold, System.Drawing.GraphicsUnit.World);
 
             g.TextRenderingHint = System.Drawing.Text.TextRenderingHint.AntiAlias;
 
             // draw title text
-            g.DrawString(MainResources.ProductName,myFont1, grayBrush, 80f, 85f);
-            g.DrawString(InfoText, myFont3, greenBrush, 25f, 130f);
+            g.DrawString(MainResources.ProductName,titleFont, grayBrush, 80f, 85f);
+            g.DrawString(InfoText, infoFont, greenBrush, 25f, 130f);
 
-            myFont1.Dispose();
-            myFont2.Dispose();
-            myFont3.Dispose();
+            titleFont.Dispose();
+            mediumFont.Dispose();
+            infoFont.Dispose();
 
         }
 

@@ -130,7 +130,7 @@ namespace Seltenix.EcoTool
 
 
             //process the Monitor WMI
-            MonitorsCollection monitors = new MonitorsCollection();;
+            MonitorsCollection monitors = new MonitorsCollection();
             DeviceInventory.MonitorInventory monitor;
 
             foreach (ManagementObject monitorInstance in monitorsCollection) {

@@ -3,7 +3,6 @@ using System.Runtime.CompilerServices;
 using System.Threading;
 using Seltenix.StarGate.SDK;
 using Seltenix.StarGate.StarGatePrivate;
-using Seltenix.EcoTool;
 
 namespace Seltenix.EcoTool {
 	#region OnSavingsSetting event
@@ -483,11 +482,11 @@ namespace Seltenix.EcoTool {
         public AsyncOutput<WebServiceReturnValue> RegisterUser(
             string usernameSet, string passwordSet, string communitySet)
         {
-            AsyncOutput <WebServiceReturnValue> web1 = null;
+            AsyncOutput<WebServiceReturnValue> registration = null;
             try
             {
 
-                web1 = Network.RegisterUser(usernameSet,passwordSet, communitySet, DebugInfos.ALL);
+                registration = Network.RegisterUser(usernameSet,passwordSet, communitySet, DebugInfos.ALL);
             }
             catch (Seltenix.StarGate.StarGatePrivate.NullException)
             {
@@ -507,10 +506,10 @@ namespace Seltenix.EcoTool {
                 throw;
             }
 
-           if (web1.Execution.Join(serverTimeout))
+           if (registration.Execution.Join(serverTimeout))
            {
                //succeeded so we should try to write this user info to surveyor
-               return web1;
+               return registration;
            }
 
            throw new TimeoutException("surveyor server connection timeout");

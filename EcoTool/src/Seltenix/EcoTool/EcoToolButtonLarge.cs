@@ -38,8 +38,7 @@ namespace Seltenix.EcoTool {
             strFmt.Alignment = StringAlignment.Center;
             strFmt.LineAlignment = StringAlignment.Center;
 
-            Color color = Color.White;
-            SolidBrush sbrush = new SolidBrush(color);
+            SolidBrush sbrush = new SolidBrush(Color.White);
 
             g.DrawString(displayText, f, sbrush, this.DisplayRectangle, strFmt);
 

@@ -80,7 +80,7 @@ namespace Seltenix.EcoTool
             e.Graphics.DrawImage(buttonLeft, DisplayRectangle.X, DisplayRectangle.Y);
             e.Graphics.DrawImage(buttonMid, DisplayRectangle.X + buttonLeft.Width, DisplayRectangle.Y,
                 DisplayRectangle.Width - (buttonLeft.Width + buttonRight.Width), DisplayRectangle.Height);
-            e.Graphics.DrawImage(buttonRight, DisplayRectangle.Right - buttonRight.Width - 0, DisplayRectangle.Y);
+            e.Graphics.DrawImage(buttonRight, DisplayRectangle.Right - buttonRight.Width, DisplayRectangle.Y);
 
 
         }

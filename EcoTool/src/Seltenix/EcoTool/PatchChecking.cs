@@ -1,7 +1,6 @@
 using System;
 using Seltenix.StarGate.SDK;
 using Seltenix.StarGate.StarGatePrivate;
-using Seltenix.EcoTool;
 
 namespace Seltenix.EcoTool
 {
@@ -108,11 +107,11 @@ namespace Seltenix.EcoTool
                 Microsoft.Win32.RegistryKey regKey = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(@"SOFTWARE\Seltenix\PowerManager", false);
 
                 string[] values = regKey.GetValueNames();
-                foreach (string var in values)
+                foreach (string valueName in values)
                 {
-                    if (var == "Wait for Patch")
+                    if (valueName == "Wait for Patch")
                     {
-                        patchPath = (string)regKey.GetValue(var);
+                        patchPath = (string)regKey.GetValue(valueName);
                         regKey.Close();
                         return true;
                     }

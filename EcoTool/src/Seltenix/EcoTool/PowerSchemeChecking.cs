@@ -18,20 +18,17 @@ namespace Seltenix.EcoTool
             {
                 try
                 {
-                    user mUser = new user();
+                    user settings = new user();
                     bool retVal = false;
-                    string temp1 = null;
-                    temp1 = PowerSettingsManager.GetActiveSchemeID();
+                    string activeSchemeId = PowerSettingsManager.GetActiveSchemeID();
 
-                    if (temp1 != "0")
+                    if (activeSchemeId != "0")
                     {
-                        retVal = (PowerSettingsManager.GetActiveSchemeID() == mUser.Powersettings_ApplyPowerScheme_GUID);
+                        retVal = (activeSchemeId == settings.Powersettings_ApplyPowerScheme_GUID);
                     }
                     else
                     {
-                        string temp2 = null;
-                        temp2 = PowerSettingsManager.GetActiveSchemeName();
-                        retVal = (temp2 == "IXVEVO Power Manager");
+                        retVal = (PowerSettingsManager.GetActiveSchemeName() == "IXVEVO Power Manager");
                     }
                     return retVal;
                 }

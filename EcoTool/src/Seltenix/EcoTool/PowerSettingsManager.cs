@@ -147,12 +147,9 @@ namespace Seltenix.EcoTool
         {
             user currentUser = new user();
    
-            Guid id;
+            Guid id = new Guid(currentUser.Powersettings_ApplyPowerScheme_GUID);
 
-            id = new Guid(currentUser.Powersettings_ApplyPowerScheme_GUID);
-
-            PROFILE_SCHEME selectedScheme;
-            selectedScheme = new PROFILE_SCHEME();
+            PROFILE_SCHEME selectedScheme = new PROFILE_SCHEME();
             selectedScheme.diskTimeoutAc = scheme.DiskTimeoutAc;
             selectedScheme.diskTimeoutDc = scheme.DiskTimeoutDc;
             selectedScheme.hibernateTimeoutAc = scheme.HibernateTimeoutAc;
@@ -232,7 +229,7 @@ namespace Seltenix.EcoTool
         // set up the preset schemes and get current settings
         protected void Load()
         {
-            schemes = new PROFILE_SCHEME[11];
+            schemes = new PROFILE_SCHEME[schemeCount];
 
             schemes[0].videoTimeoutAc = 0;
             schemes[0].idleTimeoutAc = 0;

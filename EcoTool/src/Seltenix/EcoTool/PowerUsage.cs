@@ -323,7 +323,7 @@ namespace Seltenix.EcoTool
                 }
                 else
                 {
-                    weeklyKWHSystem = DailyKWHSystem * 7;
+                    weeklyKWHSystem = DailyKWHSystem * daysPerWeek;
                 }
 
                 return weeklyKWHSystem;
@@ -358,7 +358,7 @@ namespace Seltenix.EcoTool
                 }
                 else
                 {
-                    weeklyKWHMonitor = DailyKWHMonitor * 7;
+                    weeklyKWHMonitor = DailyKWHMonitor * daysPerWeek;
                 }
                 return weeklyKWHMonitor;
             }

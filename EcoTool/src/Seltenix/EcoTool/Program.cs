@@ -14,7 +14,7 @@ namespace Seltenix.EcoTool {
 
 		const int SW_RESTORE                      = 9;
 		const int SW_SHOW                         = 5;
-		const int WM_CLOSE                        = 0xF060; 
+		const int SC_CLOSE                        = 0xF060; 
 		const int TOKEN_QUERY                     = 0x0008;
 		const string GlobalPowerCfg               = @"SOFTWARE\Microsoft\Windows\CurrentVersion\Controls Folder\PowerCfg";
 
@@ -132,12 +132,8 @@ namespace Seltenix.EcoTool {
 						key = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Seltenix\PowerManager");
 					}
 
-					object GUID_VAL = key.GetValue("GUID");
-				
-					if (GUID_VAL == null) {
-						Guid myGUID;
-						myGUID = Guid.NewGuid();
-						key.SetValue("GUID", myGUID.ToString());
+					if (key.GetValue("GUID") == null) {
+						key.SetValue("GUID", Guid.NewGuid().ToString());
 						key.Flush();
 					}
 					key.Close();

@@ -4,7 +4,6 @@ using System.Windows.Forms;
 using System.Management;
 using Microsoft.Win32;
 using Seltenix.StarGate.SDK;
-using Seltenix.EcoTool;
 
 using NUnit.Framework;
 
