@@ -1,5 +1,5 @@
 // Stand-in for the company's "Surveyor" server, for local runs and tests only.
-// Follows /work/shared/SURVEYOR_PROTOCOL.md: POST /Handshake, /Upload, /Download?guid=..&debugInfo=..,
+// Protocol: POST /Handshake, /Upload, /Download?guid=..&debugInfo=..,
 // body = GZipHelper.XmlToGZip packet, answer = <webServiceReturn errorLevel="..">[<xmlPacketRoot>..]</webServiceReturn>.
 // Usage: mono out/SurveyorServer.exe <port> <dataFolder>
 using System;
